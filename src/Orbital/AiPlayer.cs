@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using OrbitalLogic;
+using static Orbital.OrbitalLogic;
 using Microsoft.Xna.Framework;
 
 namespace Orbital
@@ -28,7 +28,7 @@ namespace Orbital
         public override void Update(float deltaTime, Microsoft.Xna.Framework.GameTime time)
 		{
             //find the closest puck object.
-            List<GameObject> gl = OrbitalLogic.OrbitalLogic.Get().ObjectList;
+            List<GameObject> gl = OrbitalLogic.Get().ObjectList;
 
             //Let's decide what we want to do!
             SphereObject chosenPuck = null;
@@ -104,10 +104,10 @@ namespace Orbital
             bool shotDirection = correctSpeed && correctAngle;
 
             // The left AI's opponent half is positive X beyond SeparationBuffer.
-            bool onOppHalf = (chosenPuck.Pos.X > OrbitalLogic.OrbitalLogic.Get().SeparationBuffer);
+            bool onOppHalf = (chosenPuck.Pos.X > OrbitalLogic.Get().SeparationBuffer);
             if (!isLeftAi)
             {
-                onOppHalf = chosenPuck.Pos.X < -OrbitalLogic.OrbitalLogic.Get().SeparationBuffer;
+                onOppHalf = chosenPuck.Pos.X < -OrbitalLogic.Get().SeparationBuffer;
             }
 
 
@@ -169,7 +169,7 @@ namespace Orbital
                     destDirection = -destDirection;
                 }
 
-                float orbitDist = OrbitalLogic.OrbitalLogic.Get().GetOrbitRadius(this, chosenPuck); 
+                float orbitDist = OrbitalLogic.Get().GetOrbitRadius(this, chosenPuck); 
                 // Clamps to 50–300 by default: 400 becomes 300 and 20 becomes 50.
                 orbitDist = Math.Max(Math.Min(orbitDist, MaxOrbitDistance), MinSafeDistance);
 

@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using Microsoft.Xna.Framework;
-using OrbitalLogic;
+using static Orbital.OrbitalLogic;
 
 namespace Orbital
 {

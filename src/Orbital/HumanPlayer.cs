@@ -2,7 +2,7 @@ using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Input;
 
 using TalmeLix;
-using OrbitalGame;
+using static Orbital.OrbitalGame;
 
 namespace Orbital
 {

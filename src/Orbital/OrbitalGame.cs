@@ -4,7 +4,6 @@ using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Audio;
 using Microsoft.Xna.Framework.Content;
 using Microsoft.Xna.Framework.Graphics;
-using Microsoft.Xna.Framework.Media;
 
 using TalmeLix;
 
@@ -59,10 +58,10 @@ namespace Orbital
             // key keeps its default.
             InitDataCollector();
             DataCollector.Get().LoadData();
-            SoundManager.Get().LoadMusic("Content\\Audio\\MusicData.xml");
+            SoundManager.Get().LoadMusic("Content/Audio/MusicData.xml");
 
             MenuManager.Get().LoadContent(Content, Graphics.GraphicsDevice);
-            MenuManager.Get().LoadMenus("Content\\Menu\\MainMenu.xml");
+            MenuManager.Get().LoadMenus("Content/Menu/MainMenu.xml");
             
             CurrentMenu = MenuManager.Get().GetMenu("MainMenu");
             CurrentMenu.Reset();

@@ -6,7 +6,7 @@ using Microsoft.Xna.Framework.Content;
 using Microsoft.Xna.Framework.Input;
 
 using TalmeLix;
-using OrbitalGame;
+using static Orbital.OrbitalGame;
 
 namespace Orbital
 {
