@@ -16,7 +16,7 @@ namespace Microsoft.Xna.Framework.Audio
     {
         public const int CueUpdates = 120;
         internal List<Cue> Playing = new List<Cue>();
-        private static string LastPrinted;
+        internal static string LastPrinted;
 
         public AudioEngine(string settingsFile)
         {

@@ -61,6 +61,7 @@ namespace Microsoft.Xna.Framework
         public void Run()
         {
             ExitRequested = false;
+            Audio.AudioEngine.LastPrinted = null;
             DeviceManager.CreateDevice();
             Initialize();
 
