@@ -1,6 +1,6 @@
 // Stands in for the XNA Framework 3.1's XACT audio, which does not run here. A cue that plays
 // prints its name on standard output (once for a run of repeats of the same name), lasts
-// CueUpdates calls of AudioEngine.Update unless stopped, and then reports IsStopped.
+// CueUpdates (120) calls of AudioEngine.Update unless stopped, and then reports IsStopped.
 using System;
 using System.Collections.Generic;
 
@@ -8,8 +8,7 @@ namespace Microsoft.Xna.Framework.Audio
 {
     public enum AudioStopOptions
     {
-        AsAuthored,
-        Immediate
+        AsAuthored
     }
 
     public class AudioEngine

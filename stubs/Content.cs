@@ -1,5 +1,5 @@
 // Stands in for the XNA Framework 3.1's content pipeline, which does not run here. Load reads no
-// file: it gives a blank texture of TextureSize square, a font or an effect.
+// file: it gives a blank texture of TextureSize (128) pixels square, a font or an effect.
 using System;
 using Microsoft.Xna.Framework.Graphics;
 

@@ -12,18 +12,7 @@ namespace Microsoft.Xna.Framework
 {
     public class GameTime
     {
-        public TimeSpan TotalGameTime;
         public TimeSpan ElapsedGameTime;
-
-        public GameTime()
-        {
-        }
-
-        public GameTime(TimeSpan totalGameTime, TimeSpan elapsedGameTime)
-        {
-            TotalGameTime = totalGameTime;
-            ElapsedGameTime = elapsedGameTime;
-        }
     }
 
     public class GraphicsDeviceManager
@@ -66,14 +55,13 @@ namespace Microsoft.Xna.Framework
             Initialize();
 
             List<string> previousTexts = new List<string>();
-            TimeSpan total = TimeSpan.Zero;
             long frame = 0;
             string line;
             while (!ExitRequested && (line = Console.In.ReadLine()) != null)
             {
                 InputLine.SetFrame(line);
-                total += TimeSpan.FromTicks(FrameTicks);
-                GameTime time = new GameTime(total, TimeSpan.FromTicks(FrameTicks));
+                GameTime time = new GameTime();
+                time.ElapsedGameTime = TimeSpan.FromTicks(FrameTicks);
                 SpriteBatch.FrameTexts.Clear();
                 Update(time);
                 Draw(time);

@@ -1,7 +1,7 @@
 // Stands in for the XNA Framework 3.1's graphics, which do not run here. Nothing is drawn:
 // textures, targets and effects are blank placeholders, and SpriteBatch only keeps XNA's
 // Begin/End rules and records the texts drawn with DrawString for Game.Run to print.
-// Every effect parameter takes any value and reports ArrayElements elements.
+// Every effect parameter takes any value and reports ArrayElements (15) elements.
 using System;
 using System.Collections.Generic;
 
@@ -278,7 +278,6 @@ namespace Microsoft.Xna.Framework.Graphics
     {
         public static readonly VertexElement[] VertexElements = new VertexElement[2];
         public Vector3 Position;
-        public Vector2 TextureCoordinate;
     }
 
     public class VertexDeclaration

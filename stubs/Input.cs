@@ -18,7 +18,6 @@ namespace Microsoft.Xna.Framework.Input
 
     public enum Keys
     {
-        None,
         A,
         B,
         X,
@@ -106,10 +105,9 @@ namespace Microsoft.Xna.Framework.Input
 
         private static bool SetToken(string token)
         {
-            Keys key;
-            if (Enum.TryParse(token, out key) && Enum.IsDefined(typeof(Keys), key) && key != Keys.None && !char.IsDigit(token[0]))
+            if (Array.IndexOf(Enum.GetNames(typeof(Keys)), token) >= 0)
             {
-                Keyboard.Held.Add(key);
+                Keyboard.Held.Add(Enum.Parse<Keys>(token));
                 return true;
             }
             int dot = token.IndexOf('.');

@@ -26,7 +26,6 @@ namespace Microsoft.Xna.Framework
         public float Y;
 
         public static Vector2 Zero { get { return new Vector2(0f); } }
-        public static Vector2 One { get { return new Vector2(1f); } }
         public static Vector2 UnitX { get { return new Vector2(1f, 0f); } }
 
         public Vector2(float value) { X = Y = value; }
@@ -61,8 +60,6 @@ namespace Microsoft.Xna.Framework
         public static Vector2 operator *(Vector2 a, float s) { return new Vector2(a.X * s, a.Y * s); }
         public static Vector2 operator *(float s, Vector2 a) { return new Vector2(a.X * s, a.Y * s); }
         public static Vector2 operator /(Vector2 a, float s) { return new Vector2(a.X / s, a.Y / s); }
-
-        public override string ToString() { return "{X:" + X + " Y:" + Y + "}"; }
     }
 
     public struct Vector3
