@@ -153,15 +153,15 @@ namespace Orbital.Tests
         public void EachFrameDrawsTheScoreAndLeftControlShowsTheDeathEffect()
         {
             Begin(null, OrbitalGame.GameState.PLAYING);
-            System.Collections.IList effects;
             string output = Run(Join(Frames(10, "Pad1.A"), new[] { "LeftControl" }));
-            effects = (System.Collections.IList)Private(OrbitalRenderer.Get(), "EffectList");
-            Assert.Single(effects);
+            Assert.Single((System.Collections.IList)Private(OrbitalRenderer.Get(), "EffectList"));
             Assert.Contains("cue score2", output);
             Assert.Contains("Score: 0 0 @ 40,20", output);
 
-            Run(Join(Frames(125), new[] { "Pad1.LeftShoulder" }));
-            Assert.Single((System.Collections.IList)Private(OrbitalRenderer.Get(), "EffectList"));
+            // The effect fades out over two seconds.
+            output = Run(Join(new[] { "", "Pad1.LeftShoulder" }, Frames(125)));
+            Assert.Contains("cue score2", output);
+            Assert.Empty((System.Collections.IList)Private(OrbitalRenderer.Get(), "EffectList"));
         }
     }
 }
