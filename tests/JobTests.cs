@@ -55,7 +55,7 @@ namespace Orbital.Tests
         public void SettingsChosenInTheOptionsHoldInTheNextPlay()
         {
             Begin();
-            string[] eightDowns = Frames(8, "Down").SelectMany(k => new[] { "", k }).ToArray();
+            string[] eightDowns = Presses(Frames(8, "Down"));
             Run(Join(Presses("Down", "A", "Down", "A"), eightDowns, Presses("A"), eightDowns, Presses("A", "Up", "A")));
             Assert.Equal(OrbitalGame.GameState.PLAYING, TheGame.State);
             Assert.IsType<AIPlayer>(OrbitalLogic.Get().ObjectList[0]);
