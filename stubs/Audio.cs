@@ -69,7 +69,7 @@ namespace Microsoft.Xna.Framework.Audio
     {
         private AudioEngine Engine;
         internal int UpdatesLeft;
-        private string Name;
+        public string Name { get; private set; }
         public bool IsStopped { get; private set; }
 
         internal Cue(AudioEngine engine, string name)
@@ -90,6 +90,11 @@ namespace Microsoft.Xna.Framework.Audio
         {
             IsStopped = true;
             Engine.Playing.Remove(this);
+        }
+
+        public void Dispose()
+        {
+            Stop(AudioStopOptions.AsAuthored);
         }
     }
 }

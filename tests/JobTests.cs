@@ -105,20 +105,26 @@ namespace Orbital.Tests
             Assert.IsType<AIPlayer>(OrbitalLogic.Get().ObjectList[0]);
             Assert.NotEqual(new Vector2(-320, 0), ((OrbitalLogic.Player)OrbitalLogic.Get().ObjectList[0]).Pos);
             Assert.Equal(new Vector2(320, 0), ((OrbitalLogic.Player)OrbitalLogic.Get().ObjectList[1]).Pos);
+
+            // Pucks that start at rest: the computer still heads for one.
+            Begin(d => { d.SetValue("LeftPlayer", "AIPlayer"); d.SetValue("InitialVelocity", 0); }, OrbitalGame.GameState.PLAYING);
+            Run(Frames(30));
+            Assert.True(((OrbitalLogic.Player)OrbitalLogic.Get().ObjectList[0]).Pos.X > -320);
         }
 
         [Fact]
         public void GoalsOnTheSideWallsScoreOrRestartTheRound()
         {
-            // The two pucks reach the side walls after about 370 frames.
-            Begin(d => d.SetValue("PuckRestartOnLeftRightHit", true), OrbitalGame.GameState.PLAYING);
+            // The two pucks reach the side walls after about 370 frames; goals are on by default.
+            Begin(null, OrbitalGame.GameState.PLAYING);
             string output = Run(Frames(420));
             Assert.Equal(new[] { 1, 1 }, Scores);
             Assert.Contains("cue score2", output);
             Assert.Equal(2, Pucks().Length);
             Assert.All(Pucks(), p => Assert.InRange(p.Pos.X, -100, 100));
 
-            Begin(d => d.SetValue("RoundRestartOnLeftRightHit", true), OrbitalGame.GameState.PLAYING);
+            Begin(d => { d.SetValue("PuckRestartOnLeftRightHit", false); d.SetValue("RoundRestartOnLeftRightHit", true); },
+                OrbitalGame.GameState.PLAYING);
             Run(Frames(400));
             Assert.Equal(new[] { 0, 0 }, Scores);
             Assert.All(Pucks(), p => Assert.InRange(p.Pos.X, -100, 100));

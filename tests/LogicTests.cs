@@ -198,6 +198,7 @@ namespace Orbital.Tests
             List<GameObject> walls = OrbitalLogic.Get().ObjectList.FindAll(o => o is HalfPlane);
             SphereObject puck = Puck(-615, 0, -100, 0);
             Field(walls[2], puck);
+            mode.PuckRestartOnLeftRightHit = false;
             mode.PostSimulationTick(0.1f, Time);
             Assert.Equal(100f, puck.Velocity.X);
             Assert.Equal(new[] { 0, 0 }, mode.Score.Scores);
@@ -219,13 +220,23 @@ namespace Orbital.Tests
         }
 
         [Fact]
-        public void TheComputerHeadsHomeWhenTheNearestPuckIsOnTheFarHalf()
+        public void TheComputerHeadsHomeWhenTheNearestPuckIsOnTheFarHalfOrOnItsShot()
         {
             AIPlayer ai = Side(new AIPlayer(), GameObject.ETypeModifier.Left, 300, 0);
             Field(ai, Puck(350, 0, 0, 10), Puck(-500, 0, 0, 100));
             ai.Update(0.01f, Time);
             Assert.False(ai.GravityOn);
             Assert.True(ai.Velocity.X < 0 && System.Math.Abs(ai.Velocity.Y) < 1e-3);
+
+            // A shot of -30 degrees at 500: a puck at 480 heading 330 degrees is on it.
+            ai = Side(new AIPlayer(), GameObject.ETypeModifier.Left, -200, 0);
+            ai.shotDecided = true;
+            ai.ActualShotAngle = -30;
+            ai.ActualShotSpeed = 500;
+            Field(ai, Puck(-100, 0, 480 * 0.8660254f, -240));
+            ai.Update(0.01f, Time);
+            Assert.False(ai.GravityOn);
+            Assert.True(ai.Velocity.X < 0);
         }
 
         [Fact]

@@ -98,6 +98,18 @@ namespace Orbital.Tests
         }
 
         [Fact]
+        public void StopSoundStopsTheSoundThatPlaySoundStarted()
+        {
+            Begin(d => d.SetValue("MusicOn", false));
+            Run();
+            var playing = (System.Collections.Generic.List<Microsoft.Xna.Framework.Audio.Cue>)Private(Private(SoundManager.Get(), "Engine"), "Playing");
+            Output(() => SoundManager.Get().PlaySound("ting3"));
+            Assert.Contains(playing, c => c.Name == "ting3");
+            SoundManager.Get().StopSound("ting3");
+            Assert.DoesNotContain(playing, c => c.Name == "ting3");
+        }
+
+        [Fact]
         public void SoundEnabledOffSilencesEffectsAndMusic()
         {
             Begin(d => d.SetValue("SoundEnabled", false));

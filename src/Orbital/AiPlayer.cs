@@ -67,7 +67,11 @@ namespace Orbital
             float distanceToPuck = (chosenPuck.Pos - this.Pos).Length();
             float currPuckSpeed = chosenPuck.Velocity.Length();
             Vector2 puckDirNorm = chosenPuck.Velocity;
-            puckDirNorm.Normalize();
+            // A puck at rest keeps a zero heading, because normalizing a zero vector gives NaN.
+            if (puckDirNorm.LengthSquared() > 0)
+            {
+                puckDirNorm.Normalize();
+            }
             // Acos gives 0–180 degrees. Mirroring when Y <= 0 maps the heading into (0, 360], so
             // +X reads 360 and (0,-1) reads 270.
             float currPuckAngle = (float)Math.Acos(Vector2.Dot(puckDirNorm, Vector2.UnitX));
@@ -97,9 +101,16 @@ namespace Orbital
             bool correctSpeed = (currPuckSpeed > (ActualShotSpeed) * (1.0f - SpeedTolerance) &&
                                         currPuckSpeed < (ActualShotSpeed) * (1.0f + SpeedTolerance));
 
-            // The tolerance scales with the angle itself: 150 accepts ±15 and 10 accepts only ±1.
-            bool correctAngle = (currPuckAngle > ActualShotAngle * (1.0f - AngleTolerance) &&
-                                    currPuckAngle < ActualShotAngle * (1.0f + AngleTolerance));
+            // A heading more than half a turn above the shot is read one turn lower, so the left
+            // AI's -30 meets a heading of 330.
+            if (currPuckAngle - ActualShotAngle > 180.0f)
+            {
+                currPuckAngle -= 360.0f;
+            }
+
+            // The tolerance scales with the angle itself: 150 accepts ±15, 10 accepts only ±1 and
+            // -30 accepts ±3.
+            bool correctAngle = Math.Abs(currPuckAngle - ActualShotAngle) < Math.Abs(ActualShotAngle) * AngleTolerance;
 
             bool shotDirection = correctSpeed && correctAngle;
 

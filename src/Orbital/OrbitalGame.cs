@@ -88,6 +88,7 @@ namespace Orbital
             data.SetValue("ClampVelocity", 600);
             data.SetValue("ClampStrength", 80);
             data.SetValue("ScoreOnLeftRightHit", true);
+            data.SetValue("PuckRestartOnLeftRightHit", true);
             data.SetValue("RoundRestartOnLeftRightHit", false);
             data.SetValue("CollisionDamping", 50);
             data.SetValue("RespawnDelay", 128);

@@ -311,7 +311,7 @@ namespace Orbital
                 }
                 // Each effect gets its own batch, so the shader parameters set just above apply to
                 // that sprite only.
-                Sprites.Begin(SpriteBlendMode.Additive, SpriteSortMode.Deferred, SaveStateMode.SaveState);
+                Sprites.Begin(SpriteBlendMode.Additive, SpriteSortMode.Immediate, SaveStateMode.SaveState);
                 ShapeShiftEffect.Begin();
 
                 ShapeShiftEffect.CurrentTechnique.Passes[0].Begin();
@@ -324,11 +324,12 @@ namespace Orbital
 
                 Sprites.Draw(HeightTextures[effect.Index], DestRect, Color.White);                
                 // This is the same as 280.
+                // An immediate batch takes the shader begun after it, and ends inside the pass.
+                Sprites.End();
                 ShapeShiftEffect.CurrentTechnique.Passes[0].End();
 
 
                 ShapeShiftEffect.End();
-                Sprites.End();
                 
             }
             //Draw Score
@@ -583,18 +584,17 @@ namespace Orbital
         private void DrawFullScreenQuadEffect(Texture2D texture, RenderTarget2D target, Effect effect)
         {
 
-            Sprites.Begin(SpriteBlendMode.None, SpriteSortMode.Deferred, SaveStateMode.None);
+            Sprites.Begin(SpriteBlendMode.None, SpriteSortMode.Immediate, SaveStateMode.None);
 
             effect.Begin();
             effect.CurrentTechnique.Passes[0].Begin();
             // Sources are drawn into the half-size rectangle, which scales the full screen down
-            // into the half-resolution target.
+            // into the half-resolution target. The batch ends inside the pass, so the blur applies.
             Sprites.Draw(texture, HalfScreenRect, Color.White);
+            Sprites.End();
             effect.CurrentTechnique.Passes[0].End();
 
             effect.End();
-
-            Sprites.End();
         }
 
         private void ComputeBlurParameters()

@@ -169,7 +169,8 @@ namespace TalmeLix
             if (!File.Exists(filepath))
                 return false;
 
-            FileStream file = File.Open(filepath, FileMode.Open, FileAccess.Read);
+            // The stream is closed even when a broken file makes Deserialize throw.
+            using FileStream file = File.Open(filepath, FileMode.Open, FileAccess.Read);
             XmlSerializer serializer = new XmlSerializer(typeof(SaveableData));
 
             Data = (SaveableData)serializer.Deserialize(file);

@@ -51,6 +51,7 @@ namespace TalmeLix
         RandomSongData RandomSong;
 
         Cue CurrentMusicCue;
+        List<Cue> SoundCues;
 
         Random Randomizer;
 
@@ -65,6 +66,7 @@ namespace TalmeLix
 
             Songs = new List<SongData>();
             RandomSongs = new List<RandomSongData>();
+            SoundCues = new List<Cue>();
 
             Randomizer = new Random();
         }
@@ -177,24 +179,31 @@ namespace TalmeLix
         }
 
         /// <summary>
-        /// Does nothing when sound is disabled in the settings.
+        /// Does nothing when sound is disabled in the settings. The cue is kept until it has
+        /// stopped, so StopSound can reach it.
         /// </summary>
         public void PlaySound(string sound)
         {
             if (DataCollector.Get().GetBool("SoundEnabled"))
             {
-                Sounds.PlayCue(sound);
+                SoundCues.RemoveAll(c => c.IsStopped);
+                Cue cue = Sounds.GetCue(sound);
+                cue.Play();
+                SoundCues.Add(cue);
             }
         }
 
         /// <summary>
-        /// GetCue returns a new cue instance, so stopping it doesn't affect cues already started by
-        /// PlayCue.
+        /// Stops and releases every cue of this name that PlaySound started.
         /// </summary>
         public void StopSound(string sound)
         {
-            Cue cue = Sounds.GetCue(sound);
-            cue.Stop(AudioStopOptions.AsAuthored);
+            foreach (Cue cue in SoundCues.FindAll(c => c.Name == sound))
+            {
+                cue.Stop(AudioStopOptions.AsAuthored);
+                cue.Dispose();
+                SoundCues.Remove(cue);
+            }
         }
 
         /// <summary>
@@ -228,11 +237,16 @@ namespace TalmeLix
                     }
                 }
 
-                // Without a break, the last random song with a matching name wins.
+                // Without a break, the last random song with a matching name wins. A linear song
+                // would keep priority in Update, so it is stopped first.
                 foreach (RandomSongData song in RandomSongs)
                 {
                     if (song.Name == songName)
                     {
+                        if (CurrentSong != null)
+                        {
+                            StopMusic();
+                        }
                         RandomSong = song;
                     }
                 }
@@ -263,7 +277,7 @@ namespace TalmeLix
         /// </summary>
         public void LoadMusic(string filename)
         {
-            System.Xml.XmlTextReader rdr = new System.Xml.XmlTextReader(filename);
+            using System.Xml.XmlTextReader rdr = new System.Xml.XmlTextReader(filename);
             // Turning off the resolver stops the reader from fetching external DTDs or entities.
             rdr.XmlResolver = null;
             SongData song = null;
