@@ -73,7 +73,7 @@ namespace TalmeLix
         /// </summary>
         public void LoadMenus(string filename)
         {
-            System.Xml.XmlTextReader rdr = new System.Xml.XmlTextReader(filename);
+            using System.Xml.XmlTextReader rdr = new System.Xml.XmlTextReader(filename);
             // Turning off the resolver stops the reader from fetching external DTDs or entities.
             rdr.XmlResolver = null;
             Menu menu = null;
@@ -149,7 +149,6 @@ namespace TalmeLix
                     }
                 }
             }
-            rdr.Close();
         }
 
         static void ReadPosition(System.Xml.XmlTextReader rdr, ref Vector2 pos)

@@ -90,6 +90,7 @@ namespace TalmeLix
             if (DataCollector.Get().GetBool("SoundEnabled"))
             {
                 Engine.Update();
+                SoundCues.RemoveAll(c => c.IsStopped);
 
                 if (CurrentSong != null)
                 {
@@ -179,14 +180,13 @@ namespace TalmeLix
         }
 
         /// <summary>
-        /// Does nothing when sound is disabled in the settings. The cue is kept until it has
-        /// stopped, so StopSound can reach it.
+        /// Does nothing when sound is disabled in the settings. The cue is kept until Update finds
+        /// it stopped, so StopSound can reach it.
         /// </summary>
         public void PlaySound(string sound)
         {
             if (DataCollector.Get().GetBool("SoundEnabled"))
             {
-                SoundCues.RemoveAll(c => c.IsStopped);
                 Cue cue = Sounds.GetCue(sound);
                 cue.Play();
                 SoundCues.Add(cue);
