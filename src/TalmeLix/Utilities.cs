@@ -155,10 +155,10 @@ namespace TalmeLix
         /// </summary>
         public static void CheckExtraButtons(int player, out bool start, out bool back, out bool leftBumper, out bool rightBumper, ref PadState PreviousState)
         {
-            bool tr = false;
-            bool tg = false;
-            bool tb = false;
-            bool tp = false;
+            bool tryStart = false;
+            bool tryBack = false;
+            bool tryLeftBumper = false;
+            bool tryRightBumper = false;
 
             for (int i = 1; i < 5; ++i)
             {
@@ -166,28 +166,28 @@ namespace TalmeLix
                 {
                     if (GamePad.GetState((PlayerIndex)(i - 1)).IsConnected)
                     {
-                        tr |= (GamePad.GetState((PlayerIndex)(i - 1)).Buttons.Start == ButtonState.Pressed);
-                        tg |= (GamePad.GetState((PlayerIndex)(i - 1)).Buttons.Back == ButtonState.Pressed);
-                        tb |= (GamePad.GetState((PlayerIndex)(i - 1)).Buttons.LeftShoulder == ButtonState.Pressed);
-                        tp |= (GamePad.GetState((PlayerIndex)(i - 1)).Buttons.RightShoulder == ButtonState.Pressed);
+                        tryStart |= (GamePad.GetState((PlayerIndex)(i - 1)).Buttons.Start == ButtonState.Pressed);
+                        tryBack |= (GamePad.GetState((PlayerIndex)(i - 1)).Buttons.Back == ButtonState.Pressed);
+                        tryLeftBumper |= (GamePad.GetState((PlayerIndex)(i - 1)).Buttons.LeftShoulder == ButtonState.Pressed);
+                        tryRightBumper |= (GamePad.GetState((PlayerIndex)(i - 1)).Buttons.RightShoulder == ButtonState.Pressed);
                     }
                 }
             }
 
-            tr |= Keyboard.GetState().IsKeyDown(Keys.Enter);
-            tg |= Keyboard.GetState().IsKeyDown(Keys.Escape);
-            tb |= Keyboard.GetState().IsKeyDown(Keys.LeftControl);
-            tp |= Keyboard.GetState().IsKeyDown(Keys.RightControl);
+            tryStart |= Keyboard.GetState().IsKeyDown(Keys.Enter);
+            tryBack |= Keyboard.GetState().IsKeyDown(Keys.Escape);
+            tryLeftBumper |= Keyboard.GetState().IsKeyDown(Keys.LeftControl);
+            tryRightBumper |= Keyboard.GetState().IsKeyDown(Keys.RightControl);
 
-            start = tr && !PreviousState.Start;
-            back = tg && !PreviousState.Back;
-            leftBumper = tb && !PreviousState.LB;
-            rightBumper = tp && !PreviousState.RB;
+            start = tryStart && !PreviousState.Start;
+            back = tryBack && !PreviousState.Back;
+            leftBumper = tryLeftBumper && !PreviousState.LB;
+            rightBumper = tryRightBumper && !PreviousState.RB;
 
-            PreviousState.Start = tr;
-            PreviousState.Back = tg;
-            PreviousState.LB = tb;
-            PreviousState.RB = tp;
+            PreviousState.Start = tryStart;
+            PreviousState.Back = tryBack;
+            PreviousState.LB = tryLeftBumper;
+            PreviousState.RB = tryRightBumper;
         }
 
         /// <summary>
