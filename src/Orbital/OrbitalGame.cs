@@ -125,10 +125,10 @@ namespace Orbital
             if (State == GameState.PLAYING)
             {
                 // Check for win condition
-                int win = DataCollector.Get().GetInt("ScoreLimit");
+                int scoreLimit = DataCollector.Get().GetInt("ScoreLimit");
                 // The win check runs before the input and simulation for this frame, so a limit
                 // reached now shows the results on the next update.
-                if (GameModeLogic.Score.Scores[0] >= win || GameModeLogic.Score.Scores[1] >= win)
+                if (GameModeLogic.Score.Scores[0] >= scoreLimit || GameModeLogic.Score.Scores[1] >= scoreLimit)
                 {
                     State = GameState.RESULTS;
                     CurrentMenu = MenuManager.Get().GetMenu("ResultsMenu");
@@ -137,12 +137,11 @@ namespace Orbital
                 }
 
                 // Check for menu hotkeys
-                bool pause, repause, y, x;
-                x = y = repause = pause = false;
-                Utilities.CheckExtraButtons(0, out pause, out repause, out y, out x, ref PreviousState);
+                bool pause, back, leftBumper, rightBumper;
+                Utilities.CheckExtraButtons(0, out pause, out back, out leftBumper, out rightBumper, ref PreviousState);
 
                 // extra test actions
-                if (pause || repause)
+                if (pause || back)
                 {
                     State = GameState.PAUSE_MENU;
                     CurrentMenu = MenuManager.Get().GetMenu("PauseMenu");
@@ -150,9 +149,9 @@ namespace Orbital
                     CurrentMenu.Reset();
                     
                 }
-                if (y)
+                if (leftBumper)
                 {
-                    OrbitalRenderer.Get().NotifyDeath(Microsoft.Xna.Framework.Vector2.UnitX * -200);
+                    OrbitalRenderer.Get().NotifyDeath(Vector2.UnitX * -200);
                 }
 
                 // Orbital Updates
@@ -165,22 +164,22 @@ namespace Orbital
                 // A SimSteps setting of 0 would give an infinite deltaTime, so no step would ever
                 // run.
                 float deltaTime = 1f / simSteps;
-                bool preUpdated = false;
+                bool reloadField = false;
 
-                // In this loop "preUpdated" is true when a point was scored or the hooks asked for
+                // In this loop "reloadField" is true when a point was scored or the hooks asked for
                 // a stop. It ends the steps for this frame and reloads the field below.
-                preUpdated = !GameModeLogic.PreUpdate(time);
-                while (!preUpdated && seconds >= deltaTime)
+                reloadField = !GameModeLogic.PreUpdate(time);
+                while (!reloadField && seconds >= deltaTime)
                 {
                     seconds -= deltaTime;
                     OrbitalLogic.Get().Update(deltaTime, time);
-                    preUpdated = !GameModeLogic.PostSimulationTick(deltaTime, time); // it returns false if a point was scored.
+                    reloadField = !GameModeLogic.PostSimulationTick(deltaTime, time); // it returns false if a point was scored.
                 }
-                if (!preUpdated)
-                    preUpdated = !GameModeLogic.PostUpdate(time);
+                if (!reloadField)
+                    reloadField = !GameModeLogic.PostUpdate(time);
                 // A scored point rebuilds all objects, but scores are kept because GameModeLogic
                 // is not re-initialised here.
-                if (preUpdated)
+                if (reloadField)
                     OrbitalLogic.Get().LoadContent();
                         
             }
