@@ -48,13 +48,13 @@ namespace Orbital
                         if (DamageOnCollide)
                         {
                             Vector2 relVelocity = a.Velocity - b.Velocity;
-                            // ddps is the closing speed along the normal times DamageScalar, and
+                            // damage is the closing speed along the normal times DamageScalar, and
                             // both bodies take the same amount. Example: a moves at 100 straight
                             // at a resting b with DamageScalar 0.5, giving 50 each.
-                            float ddps = Vector2.Dot(normal, relVelocity) * OrbitalLogic.Get().DamageScalar;
+                            float damage = Vector2.Dot(normal, relVelocity) * OrbitalLogic.Get().DamageScalar;
 
-                            OrbitalLogic.Get().ApplyDamage(a, ddps);
-                            OrbitalLogic.Get().ApplyDamage(b, ddps);
+                            OrbitalLogic.Get().ApplyDamage(a, damage);
+                            OrbitalLogic.Get().ApplyDamage(b, damage);
 
                             OrbitalRenderer.Get().NotifyDamage(a.Pos + normal*a.Radius, time);
                         }
@@ -76,10 +76,10 @@ namespace Orbital
                 if (cp.type == CollisionPairType.HalfPlane_Sphere)
                 {
                     HalfPlane hp = cp.a as HalfPlane;
-                    SphereObject a = cp.b as SphereObject;
+                    SphereObject sphere = cp.b as SphereObject;
                     // Wall bounces are undamped, unlike sphere-sphere bounces.
-                    a.Velocity = Vector2.Reflect(a.Velocity, hp.Normal);
-                    a.Pos += cp.penetrationDepth * hp.Normal;
+                    sphere.Velocity = Vector2.Reflect(sphere.Velocity, hp.Normal);
+                    sphere.Pos += cp.penetrationDepth * hp.Normal;
 
                     // Notify the renderer if the ball bounces off a wall
                     if (ScoreOnLeftRightHit)
@@ -88,26 +88,26 @@ namespace Orbital
                         {
                             // The contact point is taken after the sphere has been pushed out of
                             // the wall.
-                            Vector2 contactPoint = a.Pos - hp.Normal * a.Radius;
+                            Vector2 contactPoint = sphere.Pos - hp.Normal * sphere.Radius;
                             // A puck on the left wall scores for index 1, and on the right for
                             // index 0. If PuckRestartOnLeftRightHit is off, such a hit sends no
                             // notification at all.
-                            if (hp.TypeModifier == OrbitalLogic.GameObject.ETypeModifier.Left && a.Type == GameObject.EType.Puck)
+                            if (hp.TypeModifier == OrbitalLogic.GameObject.ETypeModifier.Left && sphere.Type == GameObject.EType.Puck)
                             {
                                 if (PuckRestartOnLeftRightHit)
                                 {
                                     Score.Scores[1]++;
-                                    OrbitalLogic.Get().ResetPuck(a);
+                                    OrbitalLogic.Get().ResetPuck(sphere);
                                     OrbitalRenderer.Get().NotifyScore(contactPoint, time);
 
                                 }
                             }
-                            else if (hp.TypeModifier == OrbitalLogic.GameObject.ETypeModifier.Right && a.Type == GameObject.EType.Puck)
+                            else if (hp.TypeModifier == OrbitalLogic.GameObject.ETypeModifier.Right && sphere.Type == GameObject.EType.Puck)
                             {
                                 if (PuckRestartOnLeftRightHit)
                                 {
                                     Score.Scores[0]++;
-                                    OrbitalLogic.Get().ResetPuck(a);
+                                    OrbitalLogic.Get().ResetPuck(sphere);
                                     OrbitalRenderer.Get().NotifyScore(contactPoint, time);
                                 }
                             }

@@ -71,8 +71,7 @@ namespace Orbital
                 // Ends With since we're storing the full name
                 if (type.FullName.EndsWith("." + playerclass) || type.FullName.EndsWith("+" + playerclass))
                 {
-                    var me = Activator.CreateInstance(type);
-                    player = (Player)me;
+                    player = (Player)Activator.CreateInstance(type);
                 }
             }
 
@@ -412,10 +411,10 @@ namespace Orbital
                 // Charge drifts positive on the right half and negative on the left half. The rate
                 // reaches its full ChargeRate at SeparationBuffer units from the centre, and the
                 // total charge stays within -1..1.
-                float divide = Pos.X / Get().SeparationBuffer;
-                divide = MathHelper.Clamp(divide, -1, 1);
-                divide = divide * Get().ChargeRate * deltaTime;
-                HealCharge = MathHelper.Clamp(HealCharge + divide, -1f, 1f);                
+                float chargeChange = Pos.X / Get().SeparationBuffer;
+                chargeChange = MathHelper.Clamp(chargeChange, -1, 1);
+                chargeChange = chargeChange * Get().ChargeRate * deltaTime;
+                HealCharge = MathHelper.Clamp(HealCharge + chargeChange, -1f, 1f);                
             }
         }
 
@@ -458,12 +457,12 @@ namespace Orbital
                 if (GravityOn)
                 {
                     Vector2 difference = Pos - other.Pos;
-                    float distance = difference.LengthSquared();
+                    float distanceSquared = difference.LengthSquared();
                     // If the two positions are equal, Normalize divides by zero and the force
                     // becomes NaN.
                     Vector2 result = Vector2.Normalize(difference) * Gravity;
                     if (!Get().ConstantGravity)
-                        result /= distance;
+                        result /= distanceSquared;
                     if (Get().SeperateSides)
                     {
                         // With separate sides on, a player can't pull objects beyond the buffer on
