@@ -28,7 +28,7 @@ namespace Orbital
         public override void Update(float deltaTime, Microsoft.Xna.Framework.GameTime time)
 		{
             //find the closest puck object.
-            List<GameObject> gl = OrbitalLogic.Get().ObjectList;
+            List<GameObject> objects = OrbitalLogic.Get().ObjectList;
 
             //Let's decide what we want to do!
             SphereObject chosenPuck = null;
@@ -37,20 +37,20 @@ namespace Orbital
             bool isLeftAi = TypeModifier == ETypeModifier.Left;
 
             //find closest puck!
-            float temp;
+            float distSquared;
             // closestDist holds squared lengths, so no square root is needed for the comparison.
-            foreach (GameObject go in gl)
+            foreach (GameObject go in objects)
             {
                 if (go.Type == OrbitalLogic.GameObject.EType.Puck
-                    && go as SphereObject != null)
+                    && go is SphereObject)
                 {
                     direction = go.Pos - this.Pos;
-                    temp = (direction).LengthSquared();
+                    distSquared = direction.LengthSquared();
 
-                    if (temp < closestDist)
+                    if (distSquared < closestDist)
                     {
                         chosenPuck = (SphereObject)go;
-                        closestDist = temp;
+                        closestDist = distSquared;
                     }
                 }
             }
@@ -172,8 +172,8 @@ namespace Orbital
                 destDirection.X = puckDirNorm.Y;
                 destDirection.Y = -puckDirNorm.X;
 
-                Vector2 ptoct = this.Pos - chosenPuck.Pos;
-                float dirDotRelativeCheck = Vector2.Dot(ptoct, destDirection);
+                Vector2 puckToSelf = this.Pos - chosenPuck.Pos;
+                float dirDotRelativeCheck = Vector2.Dot(puckToSelf, destDirection);
 
                 if (dirDotRelativeCheck < 0)
                 {
@@ -195,8 +195,7 @@ namespace Orbital
                 }
             }
 
-            Vector2 steerForce = Vector2.Zero;
-            steerForce = chosenDes - Pos;
+            Vector2 steerForce = chosenDes - Pos;
             // This skips normalizing a zero vector when already at the destination. The force
             // magnitude is Speed regardless of distance.
             if (steerForce.LengthSquared() > 0)
