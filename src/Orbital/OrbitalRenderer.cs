@@ -135,8 +135,8 @@ namespace Orbital
             SourceRect = new Rectangle(0, 0, CircleTemplate.Width, CircleTemplate.Height);
             SpriteCenter = Vector2.Zero;
             //Circle Constants
-            LeftColor = new Color(200, OrbitIterations, 25, OrbitIterations);
-            RightColor = new Color(120, 70, 220, OrbitIterations);
+            LeftColor = new Color(200, 100, 25, 100);
+            RightColor = new Color(120, 70, 220, 100);
 
             HeightTextures = new Texture2D[4];
             EffectDurations = new float[4];
@@ -172,7 +172,7 @@ namespace Orbital
             OrbitEffect.View = Matrix.Identity;
             // The orthographic box is centred on the origin and one unit equals one pixel, so
             // orbit vertices use the same centre-relative coordinates as the game objects.
-            OrbitEffect.Projection = Matrix.CreateOrthographic(ViewWidth, ViewHeight, -OrbitScaleUnit, OrbitScaleUnit);
+            OrbitEffect.Projection = Matrix.CreateOrthographic(ViewWidth, ViewHeight, -100, 100);
 
             OrbitData = new VertexPositionTexture[OrbitIterations];
             for(int i = 0; i < OrbitIterations; i++)
@@ -323,7 +323,6 @@ namespace Orbital
                 DestRect.Height = (int)(HeightTextures[effect.Index].Height * EffectScale);
 
                 Sprites.Draw(HeightTextures[effect.Index], DestRect, Color.White);                
-                // This is the same as 280.
                 // An immediate batch takes the shader begun after it, and ends inside the pass.
                 Sprites.End();
                 ShapeShiftEffect.CurrentTechnique.Passes[0].End();
@@ -339,20 +338,20 @@ namespace Orbital
             MenuManager.Get().GetFrame("ScoreFrame").Draw(time);
     }
 
-        public void DrawSphere(OrbitalLogic.SphereObject thePlayer, GameTime time)
+        public void DrawSphere(OrbitalLogic.SphereObject theSphere, GameTime time)
         {
-            Vector2 pos = thePlayer.Pos;
+            Vector2 pos = theSphere.Pos;
             // The drawn radius is enlarged by 128/119, so a radius of 119 draws a 128 pixel box.
             // This fits the visible circle inside the texture's bounding box.
-            float rad = thePlayer.Radius * 128f / 119f; //compensate radius to draw bounding box
+            float rad = theSphere.Radius * 128f / 119f; //compensate radius to draw bounding box
             pos.X += ViewWidth / 2 - rad;
             pos.Y += ViewHeight / 2 - rad;
-            float scaleAmt = (rad * 2) / (float)CircleTemplate.Width;
+            float scaleAmt = (rad * 2) / CircleTemplate.Width;
             // This maps HealCharge from -1..1 to a blend of 0..1 between LeftColor and RightColor.
-            float healcharge = (thePlayer.HealCharge + 1f) / 2f;
+            float healcharge = (theSphere.HealCharge + 1f) / 2f;
             // For Health in 0..1, brightness runs from MinHealthFactor up to 1, so a sphere at
             // zero health still shows at 20%.
-            float healthScale = thePlayer.Health * (1f - MinHealthFactor) + MinHealthFactor;
+            float healthScale = theSphere.Health * (1f - MinHealthFactor) + MinHealthFactor;
             DrawColor.R = (byte) ((RightColor.R * healcharge + LeftColor.R * (1f-healcharge))*healthScale);
             DrawColor.G = (byte)((RightColor.G * healcharge + LeftColor.G * (1f - healcharge)) * healthScale);
             DrawColor.B = (byte)((RightColor.B * healcharge + LeftColor.B * (1f - healcharge)) * healthScale);
@@ -364,7 +363,7 @@ namespace Orbital
             Vector2 otherpos = pos;
             otherpos.X += rad;
             otherpos.Y += rad;
-            Vector2 normalvel = thePlayer.Velocity;
+            Vector2 normalvel = theSphere.Velocity;
             // Normalising a zero velocity gives NaN, and the check below turns that into a
             // rotation of 0.
             normalvel.Normalize();
@@ -373,8 +372,8 @@ namespace Orbital
             Vector2 Stretch = Vector2.Zero;
             // The stretch width is the distance moved this frame over the texture width. At 300
             // units per second and 60 frames per second it spans 5 pixels.
-            Stretch.X = (thePlayer.Velocity.Length() * (float)time.ElapsedGameTime.TotalSeconds) / (float)StretchTex.Width;
-            Stretch.Y = (rad * 2) / (float)StretchTex.Height;
+            Stretch.X = (theSphere.Velocity.Length() * (float)time.ElapsedGameTime.TotalSeconds) / StretchTex.Width;
+            Stretch.Y = (rad * 2) / StretchTex.Height;
 
             SourceRect.Height = CircleTemplate.Height;
             SourceRect.Width = CircleTemplate.Width / 2;
@@ -389,16 +388,16 @@ namespace Orbital
 
             SourceRect.X = 0;
             SpriteCenter.X = CircleTemplate.Width / 2;
-            otherpos -= thePlayer.Velocity*(float)time.ElapsedGameTime.TotalSeconds;
+            otherpos -= theSphere.Velocity*(float)time.ElapsedGameTime.TotalSeconds;
             Sprites.Draw(CircleTemplate, otherpos, SourceRect, DrawColor, rotamt, SpriteCenter, scaleAmt, SpriteEffects.None, 0.1f);
 
             SpriteCenter.X = StretchTex.Width / 2;
             SpriteCenter.Y = StretchTex.Height / 2;
             // This moves back forward by half a frame's movement, to the midpoint between the two
             // halves, where the stretch texture is centred.
-            otherpos += thePlayer.Velocity * (float)time.ElapsedGameTime.TotalSeconds / 2f;
+            otherpos += theSphere.Velocity * (float)time.ElapsedGameTime.TotalSeconds / 2f;
 
-            Sprites.Draw(StretchTex,otherpos,default(Rectangle?),DrawColor,
+            Sprites.Draw(StretchTex,otherpos,null,DrawColor,
                 rotamt,SpriteCenter,Stretch,SpriteEffects.None,0.1f);
         }
 
