@@ -34,8 +34,8 @@ namespace Orbital
         public OrbitalGame()
         {
             Graphics = new GraphicsDeviceManager(this);
-            Graphics.PreferredBackBufferHeight = 720;
-            Graphics.PreferredBackBufferWidth = 1280;
+            Graphics.PreferredBackBufferHeight = OrbitalRenderer.ViewHeight;
+            Graphics.PreferredBackBufferWidth = OrbitalRenderer.ViewWidth;
             Content.RootDirectory = "Content";
 
             // Clears the stored pad state, so the first frame can't see a press left over from

@@ -203,7 +203,7 @@ namespace Orbital
                 // Pucks are spread evenly across the 720-unit height, top to bottom. With 2 pucks,
                 // 720 / 3 = 240, so Y = 120 and -120. The division is integer, so for counts that
                 // don't divide 720 the spacing rounds down.
-                puck.Pos.Y = 360 - (720 / (numPucks + 1) * (i + 1));
+                puck.Pos.Y = OrbitalRenderer.ViewHeight / 2 - (OrbitalRenderer.ViewHeight / (numPucks + 1) * (i + 1));
                 ObjectList.Add(puck);
             }
 
@@ -212,28 +212,28 @@ namespace Orbital
             boundTopEdge.TypeModifier = GameObject.ETypeModifier.TopBottom;
             // The walls sit 16 units inside the 720x1280 field edges. Normals point into the play
             // area.
-            boundTopEdge.Pos = new Vector2(0, -360 + 16);
+            boundTopEdge.Pos = new Vector2(0, -OrbitalRenderer.ViewHeight / 2 + OrbitalRenderer.BorderSize);
             boundTopEdge.Normal = new Vector2(0, 1);
             ObjectList.Add(boundTopEdge);
 
             HalfPlane boundBottomEdge = new HalfPlane();
             boundBottomEdge.Type = GameObject.EType.Wall;
             boundBottomEdge.TypeModifier = GameObject.ETypeModifier.TopBottom;
-            boundBottomEdge.Pos = new Vector2(0, 360 - 16);
+            boundBottomEdge.Pos = new Vector2(0, OrbitalRenderer.ViewHeight / 2 - OrbitalRenderer.BorderSize);
             boundBottomEdge.Normal = new Vector2(0, -1);
             ObjectList.Add(boundBottomEdge);
 
             HalfPlane boundLeftEdge = new HalfPlane();
             boundLeftEdge.Type = GameObject.EType.Wall;
             boundLeftEdge.TypeModifier = GameObject.ETypeModifier.Left;
-            boundLeftEdge.Pos = new Vector2(-624, 0);
+            boundLeftEdge.Pos = new Vector2(-OrbitalRenderer.ViewWidth / 2 + OrbitalRenderer.BorderSize, 0);
             boundLeftEdge.Normal = new Vector2(1, 0);
             ObjectList.Add(boundLeftEdge);
 
             HalfPlane boundRightEdge = new HalfPlane();
             boundRightEdge.Type = GameObject.EType.Wall;
             boundRightEdge.TypeModifier = GameObject.ETypeModifier.Right;
-            boundRightEdge.Pos = new Vector2(624, 0);
+            boundRightEdge.Pos = new Vector2(OrbitalRenderer.ViewWidth / 2 - OrbitalRenderer.BorderSize, 0);
             boundRightEdge.Normal = new Vector2(-1, 0);
             ObjectList.Add(boundRightEdge);
         }
