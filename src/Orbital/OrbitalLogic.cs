@@ -171,15 +171,15 @@ namespace Orbital
             ClampVelocity = data.GetInt("ClampVelocity");
             // Byte-style settings are stored as integers from 0 to 255 and mapped to 0..1. The
             // default ClampStrength of 80 becomes about 0.31.
-            ClampStrength = (float)data.GetInt("ClampStrength") / 255.0f;
-            CollisionDamping = (float)data.GetInt("CollisionDamping") / 255.0f;
+            ClampStrength = data.GetInt("ClampStrength") / 255.0f;
+            CollisionDamping = data.GetInt("CollisionDamping") / 255.0f;
             InitialVelocity = data.GetInt("InitialVelocity");
-            RespawnDelay = (float)data.GetInt("RespawnDelay") / 255.0f;
+            RespawnDelay = data.GetInt("RespawnDelay") / 255.0f;
             // DamageScalar uses a finer scale than the others. The default of 3 becomes 0.0003.
-            DamageScalar = (float)data.GetInt("DamageScalar") / 10000.0f;
-            HealScalar = (float)data.GetInt("HealScalar") / 255.0f;
+            DamageScalar = data.GetInt("DamageScalar") / 10000.0f;
+            HealScalar = data.GetInt("HealScalar") / 255.0f;
             SeparationBuffer = data.GetInt("SeparationBuffer");
-            ChargeRate = (float)data.GetInt("ChargeRate") / 255.0f;
+            ChargeRate = data.GetInt("ChargeRate") / 255.0f;
 
             DeathPoints = data.GetInt("DeathPoints");
 
