@@ -290,9 +290,9 @@ namespace Orbital
             for (int i = 0; i < EffectList.Count; i++)
             {
                 ShiftEffect effect = EffectList[i];
-                Vector2 DrawPos = effect.Pos;
-                DrawPos.X += ViewWidth / 2;
-                DrawPos.Y += ViewHeight / 2;
+                Vector2 screenPos = effect.Pos;
+                screenPos.X += ViewWidth / 2;
+                screenPos.Y += ViewHeight / 2;
                 // The X position relative to SeparationBuffer picks the shader's vertical offset.
                 // Pos.X of half the buffer gives 0.5, which maps to 0.75. The clamp keeps the
                 // result within 0.05..0.95.
@@ -317,8 +317,8 @@ namespace Orbital
                 ShapeShiftEffect.CurrentTechnique.Passes[0].Begin();
                 // The sprite is centred on the effect position and scaled by EffectScale. A 128
                 // pixel texture at scale 2 is 256 wide, starting 128 left of centre.
-                DestRect.X = (int)(DrawPos.X - (HeightTextures[effect.Index].Width * EffectScale / 2));
-                DestRect.Y = (int)(DrawPos.Y - (HeightTextures[effect.Index].Height * EffectScale / 2));
+                DestRect.X = (int)(screenPos.X - (HeightTextures[effect.Index].Width * EffectScale / 2));
+                DestRect.Y = (int)(screenPos.Y - (HeightTextures[effect.Index].Height * EffectScale / 2));
                 DestRect.Width = (int)(HeightTextures[effect.Index].Width * EffectScale);
                 DestRect.Height = (int)(HeightTextures[effect.Index].Height * EffectScale);
 
