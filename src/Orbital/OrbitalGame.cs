@@ -164,7 +164,7 @@ namespace Orbital
                 // A SimSteps setting of 0 would give an infinite deltaTime, so no step would ever
                 // run.
                 float deltaTime = 1f / simSteps;
-                bool reloadField = false;
+                bool reloadField;
 
                 // In this loop "reloadField" is true when a point was scored or the hooks asked for
                 // a stop. It ends the steps for this frame and reloads the field below.
